@@ -33,27 +33,27 @@ public class MyAction : MonoBehaviour
     {
         this.type = type;
     }
-    public MyAction(ActionType type, bool gonext)
+    public MyAction(ActionType type, bool silent)
     {
         this.type = type;
-        this.gonext = gonext;
+        this.gonext = silent;
     }
     public MyAction(Message message)
     {
         this.type = ActionType.Message;
         this.message = message;
     }
-    public MyAction(Message message,int flagnum)
+    public MyAction(Message message,int subpoint)
     {
         this.type = ActionType.FlagMessage;
         this.message = message;
-        this.flagnum = flagnum;
+        this.flagnum = subpoint;
     }
-    public MyAction(Message message, bool gonext)
+    public MyAction(Message message, bool keepwaiting)
     {
         this.type = ActionType.Message;
         this.message = message;
-        this.gonext = gonext;
+        this.gonext = keepwaiting;
     }
     public MyAction(ActionType type, Message message)
     {
