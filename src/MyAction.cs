@@ -70,10 +70,10 @@ public class MyAction : MonoBehaviour
 
     public void doAction(Player player)
     {
-        if(type == ActionType.End)
+        if(type == ActionType.End || type == ActionType.GameStart)
         {
-            // Leaves the eye overlay at the values OpenEye starts from, BlackScale 2 and
-            // GaussianScale 1.
+            // Sets up the start of the story: the eye overlay is left closed at the values OpenEye
+            // starts from, BlackScale 2 and GaussianScale 1.
             player.OpenEyePanel.GetComponent<RawImage>().material.SetFloat("BlackScale", 2);
             player.GaussianPanel.GetComponent<RawImage>().material.SetFloat("GaussianScale", 1);
             player.waiting = true;
