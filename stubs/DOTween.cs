@@ -248,50 +248,29 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
-        public static Tweener DOMove(this Transform transform, Vector3 endValue, float duration)
+        static Tweener To(Func<Vector3> getter, Action<Vector3> setter, Vector3 endValue, float duration)
         {
             return new Tweener(duration, () =>
             {
-                var from = transform.position;
-                return p => transform.position = from + (endValue - from) * p;
+                var from = getter();
+                return p => setter(from + (endValue - from) * p);
             });
         }
 
-        public static Tweener DOLocalMoveX(this Transform transform, float endValue, float duration)
-        {
-            return new Tweener(duration, () =>
-            {
-                float from = transform.localPosition.x;
-                return p => transform.localPosition.x = from + (endValue - from) * p;
-            });
-        }
+        public static Tweener DOMove(this Transform transform, Vector3 endValue, float duration) =>
+            To(() => transform.position, value => transform.position = value, endValue, duration);
 
-        public static Tweener DOLocalMoveY(this Transform transform, float endValue, float duration)
-        {
-            return new Tweener(duration, () =>
-            {
-                float from = transform.localPosition.y;
-                return p => transform.localPosition.y = from + (endValue - from) * p;
-            });
-        }
+        public static Tweener DOLocalMoveX(this Transform transform, float endValue, float duration) =>
+            DOTween.To(() => transform.localPosition.x, value => transform.localPosition.x = value, endValue, duration);
 
-        public static Tweener DOScale(this Transform transform, Vector3 endValue, float duration)
-        {
-            return new Tweener(duration, () =>
-            {
-                var from = transform.localScale;
-                return p => transform.localScale = from + (endValue - from) * p;
-            });
-        }
+        public static Tweener DOLocalMoveY(this Transform transform, float endValue, float duration) =>
+            DOTween.To(() => transform.localPosition.y, value => transform.localPosition.y = value, endValue, duration);
 
-        public static Tweener DORotate(this Transform transform, Vector3 endValue, float duration)
-        {
-            return new Tweener(duration, () =>
-            {
-                var from = transform.rotation.eulerAngles;
-                return p => transform.rotation.eulerAngles = from + (endValue - from) * p;
-            });
-        }
+        public static Tweener DOScale(this Transform transform, Vector3 endValue, float duration) =>
+            To(() => transform.localScale, value => transform.localScale = value, endValue, duration);
+
+        public static Tweener DORotate(this Transform transform, Vector3 endValue, float duration) =>
+            To(() => transform.rotation.eulerAngles, value => transform.rotation.eulerAngles = value, endValue, duration);
 
         /// <summary>Turns away from the start rotation vibrato times a second, each time to the other side with up
         /// to randomness degrees of change in direction, by an amount that falls from strength to nothing.</summary>
@@ -319,13 +298,7 @@ namespace DG.Tweening
             });
         }
 
-        public static Tweener DOFade(this Image image, float endValue, float duration)
-        {
-            return new Tweener(duration, () =>
-            {
-                float from = image.color.a;
-                return p => image.color.a = from + (endValue - from) * p;
-            });
-        }
+        public static Tweener DOFade(this Image image, float endValue, float duration) =>
+            DOTween.To(() => image.color.a, value => image.color.a = value, endValue, duration);
     }
 }
